@@ -53,7 +53,6 @@ public class HighScoreManager : MonoBehaviour
 
     void OnSubmitScore()
     {
-      yourScoreText.enabled = false;
       string playerName = scoreInput.NameInput.text;
 
       var playerScoreManager = GetComponent<PlayerScoreManager>();
@@ -63,10 +62,11 @@ public class HighScoreManager : MonoBehaviour
       int playerScore = playerScoreManager.LoadPlayerScore();
 
 
-      // An empty name returns before anything is saved, but the "your score" text has already been
-      // hidden above.
+      // An empty name returns before anything is saved or hidden.
       if (string.IsNullOrEmpty(playerName))
       return;
+
+      yourScoreText.enabled = false;
 
       AddHighScore(playerName, playerScore);
       SaveHighScores();
@@ -112,8 +112,8 @@ public class HighScoreManager : MonoBehaviour
       if (highScores.Count > MaxHighScores)
       {
         // Only one entry is dropped, which is enough because each call adds exactly one. Example:
-        // 101 entries become 100 by removing the lowest.
-        highScores.RemoveAt(0);
+        // 101 entries become 100 by removing the highest, the worst.
+        highScores.RemoveAt(highScores.Count - 1);
       }
     }
 

@@ -23,7 +23,7 @@ public class MetaBallManager : MonoBehaviour
 
     }
     /// <summary>
-    /// With an odd ballAmount one ball is lost to integer division. Example: 5 spawns 2 plus 2.
+    /// With an odd ballAmount the second loop takes the extra ball. Example: 5 spawns 2 plus 3.
     /// </summary>
     private void SpawnMetaBalls()
     {
@@ -34,7 +34,7 @@ public class MetaBallManager : MonoBehaviour
             // oldGridSize is updated after every spawn.
             SpawnMetaBallToGrid(new Vector3(oldGridSize.x, oldGridSize.y + 1, oldGridSize.z), 3);
         }
-        for (int i = 0; i < ballAmount / 2; i++)
+        for (int i = 0; i < ballAmount - ballAmount / 2; i++)
         {
 
 
@@ -165,10 +165,10 @@ public class MetaBallManager : MonoBehaviour
         }
         if (Input.GetKeyUp(KeyCode.B))
         {
-            // This ball is neither added to the container nor given a grid position, so scaling
-            // never touches it.
+            // Added to the container so it is drawn; it is not given a grid position.
             BouncingBall meta = Instantiate(_metaBall, transform.position, Quaternion.identity);
             meta.transform.parent = transform;
+            metaContainer.balls.Add(meta);
         }
     }
 
