@@ -113,7 +113,7 @@ namespace UnityEngine
                 sums[b] += face;
                 sums[c] += face;
             }
-            normals = sums.Select(n => n.normalized).ToArray();
+            normals = sums.Select(n => n.magnitude > 0 ? n / n.magnitude : n).ToArray();
         }
     }
 
