@@ -89,7 +89,6 @@ namespace UnityEngine.InputSystem
     {
         Value,
         Button,
-        PassThrough,
     }
 
     public class InputAction
@@ -101,15 +100,12 @@ namespace UnityEngine.InputSystem
 
         public InputAction(string name = null, InputActionType type = default, string binding = null)
         {
-            this.name = name;
             _type = type;
             if (binding != null)
             {
                 this.AddBinding(binding);
             }
         }
-
-        public string name { get; }
 
         public event Action<CallbackContext> started;
         public event Action<CallbackContext> performed;
@@ -181,10 +177,7 @@ namespace UnityEngine.InputSystem
 
         public InputActionMap(string name = null)
         {
-            this.name = name;
         }
-
-        public string name { get; }
 
         public void Enable() => actions.ForEach(a => a.Enable());
         public void Disable() => actions.ForEach(a => a.Disable());

@@ -65,11 +65,7 @@ namespace UnityEngine
     {
         private Mesh _mesh;
 
-        public Mesh mesh
-        {
-            get => _mesh ??= new Mesh();
-            set => _mesh = value;
-        }
+        public Mesh mesh => _mesh ??= new Mesh();
     }
 
     public sealed class Mesh : Object
