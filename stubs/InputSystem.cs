@@ -98,7 +98,7 @@ namespace UnityEngine.InputSystem
         private readonly InputActionType _type;
         private Vector2 _last;
 
-        public InputAction(string name = null, InputActionType type = default, string binding = null)
+        internal InputAction(string name, InputActionType type, string binding)
         {
             _type = type;
             if (binding != null)
