@@ -269,8 +269,8 @@ public class GridTilePopAnimation : MonoBehaviour
             particle.SetActive(false);
         }
 
-        // Upper tiles are not awaited; only the tiles batch is yielded on, and its wait on the
-        // shared counter decides when the next scene loads.
+        // Upper tiles are not awaited; only the tiles batch is yielded on, and its wait for every
+        // tile, normal and upper, decides when the next scene loads.
         StartCoroutine(ReverseTilesBatch(upperTiles));
 
         yield return StartCoroutine(ReverseTilesBatch(tiles));
@@ -302,8 +302,8 @@ public class GridTilePopAnimation : MonoBehaviour
             yield return new WaitForSeconds(popInterval);
         }
 
-        // Wait until all tiles have been popped
-        while (completedAnimations < tileBatch.Length)
+        // Wait until all tiles have been popped; the counter is shared by both batches
+        while (completedAnimations < totalTiles)
         {
             yield return null;
         }

@@ -11,6 +11,7 @@ namespace TwentyTwentyFive
 
     private Camera cam;
     private Vector3 originalPosition;
+    private float currentShakeMagnitude;
 
     // Event for Screen Shake
     public System.Action OnShakeTriggered;
@@ -45,8 +46,8 @@ namespace TwentyTwentyFive
 
         while (elapsed < shakeDuration)
         {
-            float x = Random.Range(-shakeMagnitude, shakeMagnitude);
-            float y = Random.Range(-shakeMagnitude, shakeMagnitude);
+            float x = Random.Range(-currentShakeMagnitude, currentShakeMagnitude);
+            float y = Random.Range(-currentShakeMagnitude, currentShakeMagnitude);
 
             cam.transform.position = new Vector3(originalPosition.x + x, originalPosition.y + y, originalPosition.z);
 
@@ -65,9 +66,8 @@ namespace TwentyTwentyFive
     /// </summary>
     public void InvokeShake()
     {
-        // The jitter is written back into the field, so repeated shakes drift the magnitude
-        // randomly, and it can go negative.
-        shakeMagnitude = Random.Range(shakeMagnitude - 0.009f, shakeMagnitude + 0.010f);
+        // Each shake jitters around the set magnitude; the field itself is left as set.
+        currentShakeMagnitude = Random.Range(shakeMagnitude - 0.009f, shakeMagnitude + 0.010f);
         OnShakeTriggered?.Invoke();
     }
 

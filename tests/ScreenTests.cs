@@ -21,7 +21,8 @@ namespace Tests
             Host.AddScene(2, () => Play.Make<Camera>("Next"));
             Play.Scene(() =>
             {
-                var tiles = new[] { Play.Make<BoxCollider>("Tile 1").transform, Play.Make<BoxCollider>("Tile 2").transform };
+                // Ten tiles fly out in four batches or more, so all three upper tiles start before the last tile.
+                var tiles = Enumerable.Range(1, 10).Select(i => Play.Make<BoxCollider>($"Tile {i}").transform).ToArray();
                 tiles[1].position = new Vector3(1, 0, 0);
                 upper = Play.Make<Tile>("Upper");
                 upper.gameObject.AddComponent<BoxCollider>();
@@ -31,25 +32,26 @@ namespace Tests
                 confetti = new GameObject("Confetti");
                 pop = Play.Make<GridTilePopAnimation>("Tile pop");
                 pop.tiles = tiles;
-                pop.upperTiles = new[] { upper.transform };
+                pop.upperTiles = new[] { upper.transform, new GameObject("Upper 2").transform, new GameObject("Upper 3").transform };
                 pop.particleSystems = new[] { confetti };
             });
             Host.Frames(1);
-            Assert.All(pop.tiles.Append(upper.transform), t => Assert.Equal(Vector3.zero, t.localScale));
+            Assert.All(pop.tiles.Concat(pop.upperTiles), t => Assert.Equal(Vector3.zero, t.localScale));
             Assert.False(upper.enabled || upper.GetComponent<BoxCollider>().enabled || confetti.activeSelf);
             Host.Seconds(0.7f);
             Assert.All(pop.tiles, t => Assert.True(t.position.y > 0.5f));
             Host.Seconds(4f);
             Play.Near(new Vector3(1, 0, 0), pop.tiles[1].position);
             Play.Near(new Vector3(0, 1, 0), upper.transform.position);
-            Assert.All(pop.tiles.Append(upper.transform), t => Assert.Equal(Vector3.one, t.localScale));
+            Assert.All(pop.tiles.Concat(pop.upperTiles), t => Assert.Equal(Vector3.one, t.localScale));
             Assert.True(upper.enabled && upper.GetComponent<BoxCollider>().enabled && confetti.activeSelf && animator.enabled);
 
             pop.ReverseTiles();
             Host.Frames(1);
             Assert.False(upper.enabled || upper.GetComponent<BoxCollider>().enabled || confetti.activeSelf);
             Host.Seconds(4f);
-            Assert.All(pop.tiles, t => Assert.True(t.localScale.x < 1f));
+            // The scene stops the old coroutines when it loads, so each tile shows where it was then.
+            Assert.All(pop.tiles.Concat(pop.upperTiles), t => Assert.Equal(Vector3.zero, t.localScale));
             Assert.Equal(2, SceneManager.GetActiveScene().buildIndex);
         }
 
