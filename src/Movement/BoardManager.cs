@@ -20,7 +20,7 @@ public class BoardManager : MonoBehaviour
 
     private List<Vector2Int> _currentlyOccupied = new();
 
-    // New fields to store the grid dimensions
+    // The grid dimensions
     private int _smallestX;
     private int _biggestX;
     private int _smallestZ;
@@ -42,15 +42,13 @@ public class BoardManager : MonoBehaviour
         // Calculate the grid dimensions
         foreach (TileAsset t in _tiles)
         {
-            Component c = t;
-
-            int posX = Mathf.RoundToInt(c.transform.position.x);
+            int posX = Mathf.RoundToInt(t.transform.position.x);
             if (posX < _smallestX)
                 _smallestX = posX;
             if (posX > _biggestX)
                 _biggestX = posX;
 
-            int posZ = Mathf.RoundToInt(c.transform.position.z);
+            int posZ = Mathf.RoundToInt(t.transform.position.z);
             if (posZ < _smallestZ)
                 _smallestZ = posZ;
             if (posZ > _biggestZ)
@@ -62,8 +60,8 @@ public class BoardManager : MonoBehaviour
         int gridLength = Math.Abs(_biggestZ - _smallestZ);
 
         // Initialize the grid
-        int gridSizeX = (int)(gridWidth / tileSize) + 1;
-        int gridSizeZ = (int)(gridLength / tileSize) + 1;
+        int gridSizeX = gridWidth / tileSize + 1;
+        int gridSizeZ = gridLength / tileSize + 1;
         _grid = new TileAsset[gridSizeX, gridSizeZ];
 
         // Assign tiles to the grid
