@@ -113,10 +113,10 @@ namespace TwentyTwentyFive
             float noiseFactor = Mathf.PerlinNoise(time + _timeOffsetFactor, _noiseOffsetFactor) * randomFactor;
 
             // Use sine wave to create a smooth, oscillating movement
-            float factorAsFloat = Mathf.Sin(time + _timeOffsetFactor);
+            float sineFactor = Mathf.Sin(time + _timeOffsetFactor);
 
             // Use SmoothStep for smooth transitions between minFactor and maxFactor
-            float newFactor = Mathf.SmoothStep(minFactor, maxFactor, factorAsFloat) + noiseFactor;
+            float newFactor = Mathf.SmoothStep(minFactor, maxFactor, sineFactor) + noiseFactor;
 
             // Apply the new factor to the object's metaball
             _metaBall.factor = _metaBallStartFactor + newFactor;

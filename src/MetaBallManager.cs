@@ -95,12 +95,12 @@ public class MetaBallManager : MonoBehaviour
         var currentGridSizeY = Mathf.Max(oldGridSize.y, epsilon);
         var currentGridSizeZ = Mathf.Max(oldGridSize.z, epsilon);
 
-        var scalerOne = currentGridSizeX / newGridSizeX;
-        var scalerTwo = currentGridSizeY / newGridSizeY;
-        var scalerThree = currentGridSizeZ / newGridSizeZ;
+        var ratioX = currentGridSizeX / newGridSizeX;
+        var ratioY = currentGridSizeY / newGridSizeY;
+        var ratioZ = currentGridSizeZ / newGridSizeZ;
 
 
-        var scaleFactor = Mathf.Min(scalerOne, scalerTwo, scalerThree);
+        var scaleFactor = Mathf.Min(ratioX, ratioY, ratioZ);
         Debug.Log($"scalefactor: {scaleFactor} scalex: {newGridsize.x} scaley: {newGridsize.y} scale z: {newGridsize.z}");
 
         // Both values are multiplied on every spawn, so they grow cumulatively across calls.

@@ -194,15 +194,15 @@ public class BoardManager : MonoBehaviour
         // The orientation comes from the cell count: one cell means standing, otherwise lying.
         Orientation orientation = occupied.Count == 1 ? Orientation.Standing : Orientation.Lying;
 
-        foreach (var direction in occupied)
+        foreach (var cell in occupied)
         {
-            if (direction.x < 0 || direction.y < 0 || direction.x >= _grid.GetLength(0) || direction.y >= _grid.GetLength(1))
+            if (cell.x < 0 || cell.y < 0 || cell.x >= _grid.GetLength(0) || cell.y >= _grid.GetLength(1))
             {
                 return false;
             }
 
-            TileAsset tile = _grid[direction.x, direction.y];
-            if (!tile || !tile.CanEnter(GridPosition(comingFrom), direction, orientation))
+            TileAsset tile = _grid[cell.x, cell.y];
+            if (!tile || !tile.CanEnter(GridPosition(comingFrom), cell, orientation))
             {
                 return false;
             }

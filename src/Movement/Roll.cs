@@ -274,12 +274,12 @@ namespace TwentyTwentyFive.Movement
 
             // The summed per-frame steps can pass the target angle, so the end pose is snapped
             // afterwards.
-            float toDo = 0F;
-            while (toDo < degrees)
+            float rotatedDegrees = 0F;
+            while (rotatedDegrees < degrees)
             {
                 yield return null;
                 t.RotateAround(pos, axis, Time.deltaTime * speed);
-                toDo += Time.deltaTime * speed;
+                rotatedDegrees += Time.deltaTime * speed;
             }
 
             t.rotation = endRotation;
