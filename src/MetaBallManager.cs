@@ -17,7 +17,7 @@ public class MetaBallManager : MonoBehaviour
     {
         targetPosition = transform.localPosition;
         metaContainer = GetComponent<Container>();
-        oldGridSize = new Vector3(1, 1, 1);
+        oldGridSize = Vector3.one;
         SpawnMetaBalls();
 
 

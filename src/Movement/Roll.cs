@@ -178,7 +178,7 @@ namespace TwentyTwentyFive.Movement
                 Vector3 calculatedPos = new Vector3(pos.x, pos.y - _offsets.y, pos.z + _offsets.z);
                 Vector3 calculatedSize = new Vector3(_size.x, _size.z, _size.y);
 
-                Vector3 next = SimulateMovement(transform, calculatedPos, Vector3.right, 90f, out var quaternion);
+                Vector3 next = SimulateMovement(transform, calculatedPos, Vector3.right, 90f, out _);
                 
 
                 if (!boardManager.CanMoveInDirection(pos, next, calculatedSize))
@@ -200,7 +200,7 @@ namespace TwentyTwentyFive.Movement
                 Vector3 calculatedPos = new Vector3(pos.x, pos.y - _offsets.y, pos.z - _offsets.z);
                 Vector3 calculatedSize = new Vector3(_size.x, _size.z, _size.y);
                 
-                Vector3 next = SimulateMovement(transform, calculatedPos, -Vector3.right, 90f, out var quaternion);
+                Vector3 next = SimulateMovement(transform, calculatedPos, -Vector3.right, 90f, out _);
                 
                 if (!boardManager.CanMoveInDirection(pos, next, calculatedSize))
                 {
@@ -220,7 +220,7 @@ namespace TwentyTwentyFive.Movement
                 Vector3 calculatedPos = new Vector3(pos.x + _offsets.x, pos.y - _offsets.y, pos.z);
                 Vector3 calculatedSize = new Vector3(_size.y, _size.x, _size.z);
                 
-                Vector3 next = SimulateMovement(transform, calculatedPos, -Vector3.forward, 90f, out var quaternion);
+                Vector3 next = SimulateMovement(transform, calculatedPos, -Vector3.forward, 90f, out _);
                 
                 if (!boardManager.CanMoveInDirection(pos, next, calculatedSize))
                 {
@@ -239,7 +239,7 @@ namespace TwentyTwentyFive.Movement
                 Vector3 calculatedPos = new Vector3(pos.x - _offsets.x, pos.y - _offsets.y, pos.z);
                 Vector3 calculatedSize = new Vector3(_size.y, _size.x, _size.z);
                 
-                Vector3 next = SimulateMovement(transform, calculatedPos, Vector3.forward, 90f, out var quaternion);
+                Vector3 next = SimulateMovement(transform, calculatedPos, Vector3.forward, 90f, out _);
                 
                 if (!boardManager.CanMoveInDirection(pos, next, calculatedSize))
                 {
